@@ -1,0 +1,17 @@
+using TeltaDex.Properties;
+
+namespace TeltaDex
+{
+    /// <summary>
+    /// Page for the split action, using a PdfBurster as its actor.
+    /// </summary>
+    internal class BurstPage : SimplePage<object>
+    {
+        public override string ActionName => Resources.BurstPage_ActionName;
+
+        protected override void InitializeActor()
+        {
+            Actor = new PdfBurster();
+        }
+    }
+}

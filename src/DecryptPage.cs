@@ -1,0 +1,33 @@
+using Elegant.Ui;
+using System.Windows.Forms;
+using Misc = TeltaDex.Misc;
+
+namespace TeltaDex {
+    internal class DecryptPage : SecurityPage<SecurityOption> {
+        public override string ActionName { get { return Properties.Resources.DecryptPage_ActionName; } }
+
+        protected override SecurityOption PageOption {
+            get {
+                // A new option is built on every read, so it reflects the controls' state at that
+                // moment.
+                SecurityOption option = new SecurityOption { SecurityLevel = SecurityLevel };
+                if (SecurityLevel == SecurityLevelId.CertificateSecurity) {
+                    // Certificate mode ignores the password box and always uses the global default
+                    // certificate.
+                    option.Certificate = Global.Certificate.DefaultCertificate;
+                } else {
+                    // Password mode leaves Certificate unset, so the decryptor takes the password
+                    // branch.
+                    option.OwnerPassword = OwnerPassword.Text;
+                }
+                return option;
+            }
+        }
+
+        protected override string DestinationSuffix { get { return Properties.Resources.DecryptPage_DestinationSuffix; } }
+
+        protected override void InitializeActor() {
+            Actor = new PdfDecryptor();
+        }
+    }
+}

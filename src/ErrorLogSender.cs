@@ -1,0 +1,41 @@
+using System;
+using QiHe.CodeLib.Net;
+
+namespace TeltaDex
+{
+    class ErrorLogSender
+    {
+        private Exception ex;
+        public ErrorLogSender(Exception ex)
+        {
+            this.ex = ex;
+        }
+
+        public void SendLog()
+        {
+            // The report includes the Windows user name and the OS version.
+            string msg = "User: " + Environment.UserName + Environment.NewLine;
+            msg += "OS: " + Environment.OSVersion.VersionString + Environment.NewLine;
+            msg += "Product: Batch PDF Encrypt " + Environment.NewLine;
+            string errorLog = string.Empty;
+
+            string temp = string.Empty;
+
+            // Walks the InnerException chain and indents each deeper level one more tab.
+            while (ex != null)
+            {
+                errorLog += temp+ "Message: " + ex.Message + Environment.NewLine
+                    + temp+ "StackTrace: " + ex.StackTrace + Environment.NewLine
+                    + temp+ "TargetSite: " + ex.TargetSite + Environment.NewLine
+                    + temp+ "Source: " + ex.Source
+                    + temp+ "Data: " + ex.Data;
+                temp += "\t";
+                // This consumes the stored exception, so a second SendLog call sends no exception
+                // details.
+                ex = ex.InnerException;
+            }
+            msg += errorLog;
+            EmailSender.Send("feedback@pdftools.example", "support@pdftools.example", "Batch PDF Encrypt Error Report", msg);
+        } 
+    }
+}

@@ -1,0 +1,38 @@
+using system = iTextSharp.text.pdf;
+
+namespace TeltaDex
+{
+	internal class PdfDecryptor : SinglePdfManipulator<SecurityOption>
+	{
+//--------------------------------------------------
+// Protected Functions
+//--------------------------------------------------
+		// Decrypt PDF here
+		protected override void ReadPdf(string fileName)
+		{
+
+			// Any failure opening the file, not only a wrong credential, is reported as the
+			// credential error, and the original exception is dropped.
+			if (IsPasswordSecurity) {
+				try {
+					// The owner password is passed as ISO-8859-1 bytes.
+					this.Reader = new system.PdfReader(fileName, iTextSharp.text.DocWriter.GetISOBytes(Password));
+				} catch {
+					throw new SellanexException(Properties.Resources.Error_InvalidOwnerPassword);
+				}
+			} else {
+				try {
+					// Only the first certificate in the chain is used. The private key must cast
+					// to a BouncyCastle cipher parameter; otherwise the cast throws and is
+					// reported as an invalid certificate.
+					this.Reader = new system.PdfReader(fileName, PageOption.Certificate.Certificates[0], (Org.BouncyCastle.Crypto.ICipherParameters)PageOption.Certificate.PrivateKey);
+				} catch {
+					throw new SellanexException(Properties.Resources.Error_InvalidCertificate);
+				}
+			}
+
+		}
+		private string Password { get { return PageOption.OwnerPassword; } }
+		private bool IsPasswordSecurity { get { return PageOption.SecurityLevel == SecurityLevelId.PasswordSecurity; } }
+	}
+}
