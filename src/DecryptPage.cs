@@ -1,6 +1,5 @@
 using Elegant.Ui;
 using System.Windows.Forms;
-using Misc = TeltaDex.Misc;
 
 namespace TeltaDex {
     internal class DecryptPage : SecurityPage<SecurityOption> {

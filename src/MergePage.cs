@@ -15,7 +15,7 @@ namespace TeltaDex
 		private System.IO.FileStream _outputStream;
 		private PdfCopy _copyCat;
 		private Document _document;
-		private System.Collections.Generic.IList<System.Collections.Generic.Dictionary<String, Object>> _bookmarks;
+		private System.Collections.Generic.IList<System.util.INullValueDictionary<String, Object>> _bookmarks;
 		private int _totalNumOfPages;
 		#endregion
 
@@ -30,7 +30,7 @@ namespace TeltaDex
 			// OpenWrite does not truncate an existing file, but the time stamp keeps the name new.
 			_outputStream = System.IO.File.OpenWrite(_path);
 
-			_bookmarks = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<String, Object>>();
+			_bookmarks = new System.Collections.Generic.List<System.util.INullValueDictionary<String, Object>>();
 			_totalNumOfPages = 0;
 		}
 
@@ -143,8 +143,8 @@ namespace TeltaDex
 	static class PdfPageRearranger
 	{
 		private static String GetPageString(
-			System.Collections.Generic.Dictionary<String, Object> map,
-			System.Collections.Generic.Dictionary<String, String> destinations)
+			System.util.INullValueDictionary<String, Object> map,
+			System.util.INullValueDictionary<String, String> destinations)
 		{
 			String page = map.ContainsKey("Page") ? (String)(map["Page"]) : null;
 			String named = map.ContainsKey("Named") ? (String)(map["Named"]) : null;
@@ -183,8 +183,8 @@ namespace TeltaDex
 			return no;
 		}
 
-		private static bool CheckHit(System.Collections.Generic.Dictionary<String, Object> map, 
-			System.Collections.Generic.Dictionary<String, String> destinations, 
+		private static bool CheckHit(System.util.INullValueDictionary<String, Object> map, 
+			System.util.INullValueDictionary<String, String> destinations, 
 			int from, int to)
 		{
 			string action = "Action";
@@ -211,7 +211,7 @@ namespace TeltaDex
 			return hit;
 		}
 
-		public static System.Collections.Generic.Dictionary<String, String> GetNamedDestinations(
+		public static System.util.INullValueDictionary<String, String> GetNamedDestinations(
 			PdfReader reader)
 		{
 			var normalDestinations = SimpleNamedDestination.GetNamedDestination(reader, false);
@@ -225,8 +225,8 @@ namespace TeltaDex
 			return normalDestinations;
 		}
 
-		private static void ShiftBookmarkNode(ref System.Collections.Generic.Dictionary<String, Object> node,
-			System.Collections.Generic.Dictionary<String, String> destinations,
+		private static void ShiftBookmarkNode(ref System.util.INullValueDictionary<String, Object> node,
+			System.util.INullValueDictionary<String, String> destinations,
 			int shiftOffset)
 		{
 			String page = GetPageString(node, destinations);
@@ -246,9 +246,9 @@ namespace TeltaDex
 			node.Remove("Named");
 		}
 
-		public static System.Collections.Generic.IList<System.Collections.Generic.Dictionary<String, Object>> ProcessBookmarks(
-			System.Collections.Generic.IList<System.Collections.Generic.Dictionary<String, Object>> list,
-			System.Collections.Generic.Dictionary<String, String> destinations,
+		public static System.Collections.Generic.IList<System.util.INullValueDictionary<String, Object>> ProcessBookmarks(
+			System.Collections.Generic.IList<System.util.INullValueDictionary<String, Object>> list,
+			System.util.INullValueDictionary<String, String> destinations,
 			int from, int to, int shiftOffset)
 		{
 
@@ -266,7 +266,7 @@ namespace TeltaDex
 				var node = list[adjustedIndex];
 				bool hit = CheckHit(node, destinations, from, to);
 
-				var kids = node.ContainsKey("Kids") ? (System.Collections.Generic.IList<System.Collections.Generic.Dictionary<String, Object>>)node["Kids"] : null;
+				var kids = node.ContainsKey("Kids") ? (System.Collections.Generic.IList<System.util.INullValueDictionary<String, Object>>)node["Kids"] : null;
 				if (kids != null)
 				{
 					node["Kids"] = ProcessBookmarks(kids, destinations, from, to, shiftOffset);

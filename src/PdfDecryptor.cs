@@ -16,7 +16,7 @@ namespace TeltaDex
 			if (IsPasswordSecurity) {
 				try {
 					// The owner password is passed as ISO-8859-1 bytes.
-					this.Reader = new system.PdfReader(fileName, iTextSharp.text.DocWriter.GetISOBytes(Password));
+					this.Reader = new system.PdfReader(fileName, iTextSharp.text.DocWriter.GetIsoBytes(Password));
 				} catch {
 					throw new SellanexException(Properties.Resources.Error_InvalidOwnerPassword);
 				}

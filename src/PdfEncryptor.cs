@@ -16,7 +16,7 @@ namespace TeltaDex
             // Password mode opens the source with the owner password; certificate mode uses the
             // first certificate and the private key.
             if (IsPasswordSecurity)
-                Reader = new PdfReader(fileName, DocWriter.GetISOBytes(PageOption.OwnerPassword));
+                Reader = new PdfReader(fileName, DocWriter.GetIsoBytes(PageOption.OwnerPassword));
 
             else Reader = new PdfReader(fileName, PageOption.Certificate.Certificates[0], PageOption.Certificate.PrivateKey);
         }

@@ -10,7 +10,7 @@ namespace TeltaDex
     /// </summary>
     class PdfMetadata
     {
-        private readonly Dictionary<string, string> _info = new Dictionary<string, string>();
+        private readonly System.util.NullValueDictionary<string, string> _info = new System.util.NullValueDictionary<string, string>();
 
         public string Author
         {
@@ -56,7 +56,7 @@ namespace TeltaDex
         /// Returns the live dictionary, not a copy, so later setter calls change what callers
         /// already hold.
         /// </summary>
-        public Dictionary<string, string> Data
+        public System.util.NullValueDictionary<string, string> Data
         {
             get { return _info; }
         }

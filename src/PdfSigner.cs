@@ -19,7 +19,7 @@ namespace TeltaDex
             // The signature uses the certificate's private key and chain with the Windows
             // certificate filter.
             signatureAppearanceObject.SetCrypto(PageOption.Certificate.PrivateKey, PageOption.Certificate.Certificates,
-                                                null, iTextSharp.text.pdf.PdfSignatureAppearance.WINCER_SIGNED);
+                                                null, iTextSharp.text.pdf.PdfSignatureAppearance.WincerSigned);
             signatureAppearanceObject.Reason = PageOption.Reason;
             signatureAppearanceObject.Contact = PageOption.Contact;
             signatureAppearanceObject.Location = PageOption.Location;

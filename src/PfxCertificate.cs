@@ -26,7 +26,8 @@ namespace TeltaDex {
             string alias = null;
             // A wrong password or malformed PFX data makes the Pkcs12Store constructor throw, so
             // the constructor of this class throws too.
-            var pfx = new Pkcs12Store(_input, _password.ToCharArray());
+            var pfx = new Pkcs12StoreBuilder().Build();
+            pfx.Load(_input, _password.ToCharArray());
             IEnumerator aliases = pfx.Aliases.GetEnumerator();
             while (aliases.MoveNext()) {
                 alias = (string) aliases.Current;

@@ -1,6 +1,7 @@
 using System.IO;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using PdfSharp.Drawing;
 using TeltaDex.Properties;
 
 namespace TeltaDex
@@ -146,32 +147,32 @@ namespace TeltaDex
             // one present wins.
             var page = reader.GetPageNRelease(pageNo);
 
-            var arrBox = GetXBox(page, PdfName.ARTBOX);
+            var arrBox = GetXBox(page, PdfName.Artbox);
             if (arrBox != null)
             {
                 return GetPageActualSizeWithRotation(reader, pageNo, GetRectFromBox(arrBox));
             }
 
-            arrBox = GetXBox(page, PdfName.TRIMBOX);
+            arrBox = GetXBox(page, PdfName.Trimbox);
             if (arrBox != null)
             {
                 return GetPageActualSizeWithRotation(reader, pageNo, GetRectFromBox(arrBox));
             }
 
-            arrBox = GetXBox(page, PdfName.BLEEDBOX);
+            arrBox = GetXBox(page, PdfName.Bleedbox);
             if (arrBox != null)
             {
                 return GetPageActualSizeWithRotation(reader, pageNo, GetRectFromBox(arrBox));
             }
 
-            arrBox = GetXBox(page, PdfName.CROPBOX);
+            arrBox = GetXBox(page, PdfName.Cropbox);
             if (arrBox != null)
             {
                 return GetPageActualSizeWithRotation(reader, pageNo, GetRectFromBox(arrBox));
             }
 
             // With no MediaBox entry, iTextSharp's own rotated page size is the fallback.
-            arrBox = GetXBox(page, PdfName.MEDIABOX);
+            arrBox = GetXBox(page, PdfName.Mediabox);
             if (arrBox == null)
             {
                 return reader.GetPageSizeWithRotation(pageNo);
@@ -180,6 +181,43 @@ namespace TeltaDex
             {
                 return GetPageActualSizeWithRotation(reader, pageNo, GetRectFromBox(arrBox));
             }
+        }
+
+        /// <summary>
+        /// Draws the text from the top-left corner of its own measured box, so the drawing fills the
+        /// Size that Text reports.
+        /// </summary>
+        public static void DrawTextToXGraphics(XGraphics gfx, Text text)
+        {
+            var size = text.Size;
+            gfx.DrawString(text.String, text.Font, new XSolidBrush(text.Color), new XRect(0, 0, size.Width, size.Height), XStringFormats.TopLeft);
+        }
+
+        /// <summary>
+        /// Draws the text on a preview page, placed by the layout's preview matrix.
+        /// </summary>
+        public static void AddTextToXGraphics(XGraphics gfx, Text text, SellanexLayout layout)
+        {
+            var state = gfx.Save();
+            gfx.MultiplyTransform(layout.PerformLayoutOnPreviewPage(gfx.PageSize.ToSizeF(), text.Size.ToSizeF()));
+            DrawTextToXGraphics(gfx, text);
+            gfx.Restore(state);
+        }
+
+        public static void AddImageToXGraphics(XGraphics gfx, XImage image, SellanexLayout layout)
+        {
+            var state = gfx.Save();
+            gfx.MultiplyTransform(layout.PerformLayoutOnPreviewPage(gfx.PageSize.ToSizeF(), image.Size.ToSizeF()));
+            gfx.DrawImage(image, 0, 0);
+            gfx.Restore(state);
+        }
+
+        /// <summary>
+        /// Every preview render builds new fonts and images, so their memory is handed back at once.
+        /// </summary>
+        public static void OptimizeMemoryUsage()
+        {
+            Helper.CollectGarbage();
         }
     }
 }

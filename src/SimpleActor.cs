@@ -44,7 +44,7 @@ namespace TeltaDex
 
         protected virtual void ClosePdf()
         {
-            SharpHelper.ClosePdf(Reader);
+            SharpHelper.ClosePdf(Reader, null);
         }
 
         /// <summary>

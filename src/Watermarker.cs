@@ -56,7 +56,8 @@ namespace TeltaDex
                     Matrix matrix = Layout.PerformLayoutOnPdfPage(actualBox, ElementSize.ToSizeF());
                     // The transform must come before AddTemplate, because the template is drawn in
                     // the transformed space at its origin.
-                    cb.Transform(matrix);
+                    var e = matrix.Elements;
+                    cb.ConcatCtm(e[0], e[1], e[2], e[3], e[4], e[5]);
                     cb.AddTemplate(page, 0, 0);
                 }
             }

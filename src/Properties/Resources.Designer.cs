@@ -1398,6 +1398,15 @@ namespace TeltaDex.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Split Pdfs.
+        /// </summary>
+        internal static string Splitting {
+            get {
+                return ResourceManager.GetString("Splitting", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Start.
         /// </summary>
         internal static string MainForm_Start {

@@ -8,7 +8,7 @@ namespace System.Drawing
         /// Stretches the image to exactly width by height, so aspect ratio is not kept. The
         /// original is disposed only when asked; the caller owns the result.
         /// </summary>
-        public static Bitmap ResizeImage(Image image, int width, int height, bool disposeOriginalImage)
+        public static Bitmap ResizeImage(this Image image, int width, int height, bool disposeOriginalImage)
         {
             var bmp = new Bitmap(width, height);
             using (var gr = Graphics.FromImage(bmp))
@@ -27,7 +27,7 @@ namespace System.Drawing
             return bmp;
         }
 
-        public static Image Transparentify(Image image, float opacity)
+        public static Image Transparentify(this Image image, float opacity)
         {
             if (image == null)
             {
