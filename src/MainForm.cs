@@ -108,7 +108,7 @@ namespace TeltaDex
             var button = new Button { Text = text, Id = Helper.GenerateGuid(), Name = text };
             if (command != null)
             {
-                button.CommandName = command.Name;
+                button.CommandName = button.Name = command.Name;
                 command.Executed += click;
             }
             else
