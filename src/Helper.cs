@@ -80,7 +80,7 @@ namespace TeltaDex
                 return FileStatus.DoesNotExist;
             try
             {
-                using (File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.None)) { }
+                using (File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) { }
                 return FileStatus.ExistsAndNotLocked;
             }
             catch (IOException)

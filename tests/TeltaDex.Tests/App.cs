@@ -103,12 +103,27 @@ namespace TeltaDex.Tests
         internal void Run()
         {
             Press(ApplicationCommands.Start);
+            WaitIdle();
+        }
+
+        internal void WaitIdle()
+        {
             var end = DateTime.Now.AddSeconds(60);
             while (Ui(() => Window.IsBusy))
             {
                 Assert.True(DateTime.Now < end, "the batch did not end");
                 Thread.Sleep(100);
             }
+        }
+
+        /// <summary>
+        /// Each row's status, with the error's message where the row failed.
+        /// </summary>
+        internal string[] Statuses()
+        {
+            var grid = Window.DataGrid;
+            return Ui(() => Enumerable.Range(1, grid.RowsCount - 1)
+                .Select(row => grid.Status.GetValueAt(row) + (grid.Status[row].Tag is SellanexException e ? ": " + e.Message : "")).ToArray());
         }
 
         public void Dispose()
