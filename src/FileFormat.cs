@@ -39,7 +39,8 @@ namespace TeltaDex {
         }
 
         private FileFormat(string description, string filter) {
-            _description = description;
+            // Some descriptions in the resources carry their own "|pattern"; the filter given here is the one matched.
+            _description = description.Split('|')[0];
             _filter = filter;
         }
 

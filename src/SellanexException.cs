@@ -33,9 +33,9 @@ namespace TeltaDex
 		public override string ToString()
 		{
 			// Lines are joined with "\r\n"; the solution line ends without a trailing newline.
-			string result = Resources.SellanexException_ErrorMessage + Message + "\r\n";
-			result += Resources.SellanexException_PossibleCause + Cause + "\r\n";
-			result += Resources.SellanexException_PossibleSolution + Solution;
+			string result = string.Format(Resources.SellanexException_ErrorMessage, Message) + "\r\n";
+			result += string.Format(Resources.SellanexException_PossibleCause, Cause) + "\r\n";
+			result += string.Format(Resources.SellanexException_PossibleSolution, Solution);
 			return result;
 		}
 	}

@@ -51,7 +51,7 @@ namespace TeltaDex.Tests
 
             Assert.Equal(new object[] { "Done", "Error", "Done" }, new[] { 1, 2, 3 }.Select(row => _app.Cell(Grid.Status, row)));
             var error = _app.Ui(() => (SellanexException)Grid.Status[2].Tag);
-            Assert.Equal(Properties.Resources.Error_InvalidOwnerPassword, error.Message);
+            Assert.StartsWith("Error: " + Properties.Resources.Error_InvalidOwnerPassword + "\r\nPossible cause: ", error.ToString());
             var reader = new PdfReader(Path.Combine(App.Output, "d1_decrypted.pdf"));
             Assert.False(reader.IsEncrypted());
             Assert.Contains("plain_d1.pdf page 2", App.Text(reader, 2));

@@ -58,7 +58,7 @@ namespace TeltaDex.Tests
             Assert.Equal(new[] { "*.tif" }, FileFormat.TiffImage.Wildcards);
             Assert.Equal(FileFormat.PdfFormat.SimpleFilterString + "|" + FileFormat.ZipFiles.SimpleFilterString,
                 FileFormat.MergeFilterString(new[] { FileFormat.PdfFormat, FileFormat.ZipFiles }));
-            Assert.EndsWith("|*.pdf", FileFormat.PdfFormat.SimpleFilterString);
+            Assert.Equal("PDF Files (*.pdf)|*.pdf", FileFormat.PdfFormat.SimpleFilterString);
         }
 
         [Fact]
