@@ -156,6 +156,8 @@ namespace TeltaDex
 		public override void RefreshMenuItems()
 		{
 			LoadSystemCertificates();
+			// Certificates that have left the store drop out before the checks below.
+			base.RefreshMenuItems();
 
 			// Either list being empty counts as having no usable certificates, and the user is
 			// offered the import help page.

@@ -73,6 +73,7 @@ namespace TeltaDex
             _notificationText.Click += NotificationClick;
 
             InitializeCommands();
+            AddPage(new EncryptPage(), Resources.MainForm_Encrypt);
             AddPage(new DecryptPage(), Resources.MainForm_Decrypt);
             AddPage(new SignPage(), Resources.MainForm_Sign);
             AddPage(new MergePage(), Resources.MainForm_Merge);

@@ -18,7 +18,7 @@ namespace TeltaDex
                 {
                     var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                     store.Open(OpenFlags.ReadOnly);
-                    _systemCerts = store.Certificates;
+                    _systemCerts = new X509Certificate2Collection(store.Certificates);
                     store.Close();
                 }
                 return _systemCerts;

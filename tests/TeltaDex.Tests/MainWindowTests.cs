@@ -17,7 +17,7 @@ namespace TeltaDex.Tests
         public void HasATabForEachPageAndAddsAPdfAsAnIdleRow()
         {
             var pages = _app.Ui(() => _app.Window.RibbonBar.TabPages.Select(page => page.GetType().Name).ToArray());
-            Assert.Equal(new[] { "DecryptPage", "SignPage", "MergePage", "SplitPage", "BurstPage", "ImageToPdfPage", "TextWatermarkPage", "ImageWatermarkPage" }, pages);
+            Assert.Equal(new[] { "EncryptPage", "DecryptPage", "SignPage", "MergePage", "SplitPage", "BurstPage", "ImageToPdfPage", "TextWatermarkPage", "ImageWatermarkPage" }, pages);
 
             _app.Page<MergePage>();
             _app.Add(App.Pdf("one.pdf", 2));
