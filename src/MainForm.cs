@@ -181,8 +181,8 @@ namespace TeltaDex
             CurrentPage.OnTabPageChanged();
             DataGrid.UpdateCells();
             TabPageChanging = false;
-            if (Previewer.Visible && !(CurrentPage is WatermarkPage))
-                Previewer.Hide();
+            // The preview belongs to the page that opened it.
+            Previewer.Hide();
             UpdateRibbon();
         }
 
@@ -213,6 +213,7 @@ namespace TeltaDex
         /// </summary>
         public void FitClientControl(System.Windows.Forms.Control control)
         {
+            control.AutoSize = false;
             control.Bounds = DataGrid.Bounds;
             control.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
         }

@@ -229,7 +229,7 @@ namespace TeltaDex
 
             if (!IsValidPageNo(PageNoBox.Text))
             {
-                PageNoBox.ShowBalloon(Resources.BadPageNo);
+                PageNoBox.ShowBalloon(String.Format(Resources.BadPageNo, PageNoBox.Text, System.IO.Path.GetFileName(_pageInformer.Path)));
             }
             UpdatePreviewer();
         }
