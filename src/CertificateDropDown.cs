@@ -95,7 +95,7 @@ namespace TeltaDex
 				if (certItem == DefaultCertificate) // need to update items to match any changes made in Windows' Certificate Manager?
 					RefreshMenuItems();
 
-				Global.MainWindow.ShowError(Resources.ItemNotFound.Replace("{item}", certItem.Text));
+				Global.MainWindow.ShowError(string.Format(Resources.ItemNotFound, certItem.Text));
 			}
 			else
 				DefaultCertificate = certItem;

@@ -86,9 +86,7 @@ namespace TeltaDex
             {
                 var msg = new MailMessage("feedback@pdftools.example", "support@pdftools.example")
                 {
-                    Subject = Resources.FeedbackWindow_SubjectTemplate
-                        .Replace("{UserName}", UserName)
-                        .Replace("{Email}", Email),
+                    Subject = string.Format(Resources.FeedbackWindow_SubjectTemplate, UserName, Email),
 
                     Body = Message
                 };
@@ -104,7 +102,7 @@ namespace TeltaDex
 
                 Global.MainWindow.ShowInformation(statusMessage);
 
-                Close();
+                BeginInvoke(new Action(Close));
             });
             t.Start();
             Hide();

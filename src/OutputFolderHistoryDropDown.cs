@@ -191,7 +191,7 @@ namespace TeltaDex
 				if (text == DefaultOutputFolder)
 					RefreshMenuItems();
 
-				Global.MainWindow.ShowError(Resources.ItemNotFound.Replace("{item}", text));
+				Global.MainWindow.ShowError(string.Format(Resources.ItemNotFound, text));
 
 				return;
 			}

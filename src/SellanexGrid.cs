@@ -126,6 +126,8 @@ namespace TeltaDex
       JustifyCells();
 
       UpdateColumns();
+      // The Source column may have dropped rows after the Id column was numbered.
+      UpdateColumn(Id);
 
       PerformLayout();
     }
@@ -394,11 +396,11 @@ namespace TeltaDex
       lock(this)
       {
         string source;
-        // Waits until the row again holds the file that was counted. The loop does not end while
-        // the row holds a different file.
-        while((source = (string)Source.GetValueAt(item.RowIndex)) != item.FileName)
+        // A row that was moved or removed meanwhile no longer holds the counted file and is left as
+        // it is.
+        if((source = (string)Source.GetValueAt(item.RowIndex)) != item.FileName)
         {
-          continue;
+          return;
         }
 
         Cell startCell = Start[item.RowIndex];

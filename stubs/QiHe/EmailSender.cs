@@ -1,5 +1,5 @@
 // Stand-in for QiHe.CodeLib.Net's EmailSender, which no package registry serves: only what TeltaDex calls, built on System.Net.Mail's SmtpClient.
-// The SMTP server is the appSettings keys SmtpHost and SmtpPort of the program's .config (localhost and 25 when absent).
+// The SMTP server is the appSettings keys SmtpHost and SmtpPort of the program's .config, read afresh at each send (localhost and 25 when absent).
 using System;
 using System.Configuration;
 using System.Net.Mail;
@@ -25,10 +25,10 @@ namespace QiHe.CodeLib.Net
         {
             try
             {
-                var settings = ConfigurationManager.AppSettings;
-                var host = string.IsNullOrEmpty(settings["SmtpHost"]) ? "localhost" : settings["SmtpHost"];
+                var settings = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings;
+                var host = string.IsNullOrEmpty(settings["SmtpHost"]?.Value) ? "localhost" : settings["SmtpHost"].Value;
                 int port;
-                if (!int.TryParse(settings["SmtpPort"], out port)) port = 25;
+                if (!int.TryParse(settings["SmtpPort"]?.Value, out port)) port = 25;
                 using (var client = new SmtpClient(host, port))
                     client.Send(message);
                 return true;

@@ -126,6 +126,21 @@ namespace TeltaDex.Tests
                 .Select(row => grid.Status.GetValueAt(row) + (grid.Status[row].Tag is SellanexException e ? ": " + e.Message : "")).ToArray());
         }
 
+        /// <summary>
+        /// Waits for a modal dialog (a file or folder dialog, a message box) and gives it.
+        /// </summary>
+        internal Form Dialog()
+        {
+            var end = DateTime.Now.AddSeconds(30);
+            Form dialog;
+            while ((dialog = Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Modal))) == null)
+            {
+                Assert.True(DateTime.Now < end, "no dialog");
+                Thread.Sleep(100);
+            }
+            return dialog;
+        }
+
         public void Dispose()
         {
             Ui(() => Window.Close());
