@@ -201,13 +201,17 @@ namespace TeltaDex
 
         /// <summary>
         /// Hands a folder, file or address to the system; when nothing can open it, the window shows
-        /// why.
+        /// why. Under Mono on Linux, Process.Start of a target never reaches xdg-open, so xdg-open is
+        /// started with the target as its one argument.
         /// </summary>
         private static void Open(string target)
         {
             try
             {
-                Process.Start(target);
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start(new ProcessStartInfo("xdg-open", "\"" + target + "\"") { UseShellExecute = false });
+                else
+                    Process.Start(target);
             }
             catch (Exception exception)
             {

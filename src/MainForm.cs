@@ -157,7 +157,12 @@ namespace TeltaDex
 
         private void AddFolderClick(object sender, EventArgs e)
         {
-            FolderSelectorWrapper.GetFolder(folders => AddItems(Directory.GetFiles(folders[0])));
+            FolderSelectorWrapper.GetFolder(folders =>
+            {
+                // As for the output folder, an empty or missing folder adds nothing.
+                if (!string.IsNullOrEmpty(folders[0]) && Directory.Exists(folders[0]))
+                    AddItems(Directory.GetFiles(folders[0]));
+            });
         }
 
         internal void AddItems(string[] items)
@@ -293,6 +298,9 @@ namespace TeltaDex
             {
                 _notificationImage.Image = image;
                 _notificationText.Text = title.Trim() + " " + text;
+                // The bar, as wide as the window, grows to the lines of the text.
+                _notification.Height = Math.Max(28, TextRenderer.MeasureText(_notificationText.Text, _notificationText.Font,
+                    new Size(ClientSize.Width - _notificationImage.Width, 0), TextFormatFlags.WordBreak).Height + 8);
                 _notificationAction = clickAction;
                 _notification.Show();
             });

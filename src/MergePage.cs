@@ -17,6 +17,7 @@ namespace TeltaDex
 		private Document _document;
 		private System.Collections.Generic.IList<System.util.INullValueDictionary<String, Object>> _bookmarks;
 		private int _totalNumOfPages;
+		private int _unmergedFiles;
 		#endregion
 
 		// Called when this actor is about to work
@@ -32,11 +33,14 @@ namespace TeltaDex
 
 			_bookmarks = new System.Collections.Generic.List<System.util.INullValueDictionary<String, Object>>();
 			_totalNumOfPages = 0;
+			_unmergedFiles = 0;
 		}
 
 		// Called when this actor is working.
 		protected override void Work( )
 		{
+			// Counted until the file's pages are in; the notice tells how many could not be merged.
+			_unmergedFiles++;
 			Helper.VerifyFile( this.WorkItem.Source );
 			
 			// try to create output document
@@ -51,6 +55,7 @@ namespace TeltaDex
 
 			// merge
 			MergePDF();
+			_unmergedFiles--;
 		}
 
 		private void MergePDF()
@@ -117,7 +122,7 @@ namespace TeltaDex
 				_document = new Document();
 				PdfWriter writer = PdfWriter.GetInstance(_document, _outputStream);
 				_document.Open();
-				_document.Add(new Paragraph(Properties.Resources.PdfMerger_CanNotMergeInfo.Replace("{AppName}", "Batch PDF Merge")));
+				_document.Add(new Paragraph(string.Format(Properties.Resources.PdfMerger_CanNotMergeInfo, _unmergedFiles)));
 				SharpHelper.ClosePdf(_document, writer, _outputStream);
 
 				_document = null;

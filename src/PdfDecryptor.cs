@@ -27,7 +27,7 @@ namespace TeltaDex
 					// reported as an invalid certificate.
 					this.Reader = new system.PdfReader(fileName, PageOption.Certificate.Certificates[0], (Org.BouncyCastle.Crypto.ICipherParameters)PageOption.Certificate.PrivateKey);
 				} catch {
-					throw new SellanexException(Properties.Resources.Error_InvalidCertificate);
+					throw new SellanexException(string.Format(Properties.Resources.Error_InvalidCertificate, PageOption.Certificate.Text));
 				}
 			}
 

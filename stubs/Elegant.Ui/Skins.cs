@@ -20,10 +20,7 @@ namespace Elegant.Ui {
 
         public void Render(WinControl control, Graphics graphics, Rectangle bounds) {
             if (Texture == null) return;
-            using (var attributes = new ImageAttributes()) {
-                attributes.SetWrapMode(WrapMode.TileFlipXY);
-                graphics.DrawImage(Texture, bounds, 0, 0, Texture.Width, Texture.Height, GraphicsUnit.Pixel, attributes);
-            }
+            using (var brush = new TextureBrush(Texture, WrapMode.Tile)) graphics.FillRectangle(brush, bounds);
         }
     }
 

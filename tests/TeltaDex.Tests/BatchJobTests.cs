@@ -74,6 +74,24 @@ namespace TeltaDex.Tests
         }
 
         [Fact]
+        public void MergeOfNoReadableFileWritesANoticeWithTheirNumber()
+        {
+            _app.Page<MergePage>();
+            var bad = new[] { "bad1.pdf", "bad2.pdf" }.Select(name => Path.Combine(App.Input, name)).ToArray();
+            foreach (var file in bad) File.WriteAllText(file, "not a pdf");
+            var before = Directory.GetFiles(App.Output);
+            _app.Add(bad);
+            _app.Run();
+
+            var notice = Directory.GetFiles(App.Output).Except(before).Single();
+            var reader = new PdfReader(notice);
+            Assert.Contains(@"(2 file\(s\) can not be add.)", App.Text(reader, 1));
+            reader.Close();
+            // The other merge tests look for their own output.
+            File.Delete(notice);
+        }
+
+        [Fact]
         public void SplitCopiesEachRowsRangeAndASecondRowOfAFileContinuesAfterTheFirst()
         {
             _app.Page<SplitPage>();

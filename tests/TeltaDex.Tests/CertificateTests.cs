@@ -176,7 +176,7 @@ namespace TeltaDex.Tests
                 stamper.Close();
             }
             var decrypted = Run(Page<DecryptPage>(), "_decrypted", encrypted, other);
-            Assert.Equal(new[] { "Done", "Error: " + Properties.Resources.Error_InvalidCertificate }, _app.Statuses());
+            Assert.Equal(new[] { "Done", "Error: " + string.Format(Properties.Resources.Error_InvalidCertificate, "TeltaDex Signer") }, _app.Statuses());
             reader = new PdfReader(decrypted[0]);
             Assert.False(reader.IsEncrypted());
             Assert.Equal(2, reader.NumberOfPages);

@@ -76,18 +76,18 @@ namespace TeltaDex.Tests
             File.WriteAllText(Path.Combine(folder, "list.txt"), "not a pdf");
             var fourth = App.Pdf("list4.pdf", 1);
             _app.Page<MergePage>();
-            _app.Window.BeginInvoke(new Action(() => _app.Press(ApplicationCommands.AddFolder)));
-            PickFolder(folder);
+            PickFolder(_app.Window.BeginInvoke(new Action(() => _app.Press(ApplicationCommands.AddFolder))), folder);
             // The folder's files come in the file system's order.
             var names = Rows().Split(' ').Select(row => row.Split(':')[1]).ToArray();
             Assert.Equal(new[] { "list1.pdf", "list2.pdf", "list3.pdf" }, names.OrderBy(name => name));
-            _app.Window.BeginInvoke(new Action(() => _app.Press(ApplicationCommands.AddFiles)));
+            var addFiles = _app.Window.BeginInvoke(new Action(() => _app.Press(ApplicationCommands.AddFiles)));
             var dialog = _app.Dialog();
             _app.Ui(() =>
             {
                 dialog.Controls.OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = fourth;
                 dialog.AcceptButton.PerformClick();
             });
+            _app.Window.EndInvoke(addFiles);
             _app.Add(Path.Combine(folder, names[0]));
             Assert.Equal("1:" + names[0] + " 2:" + names[1] + " 3:" + names[2] + " 4:list4.pdf", Rows());
 
@@ -200,8 +200,7 @@ namespace TeltaDex.Tests
             var dropDown = _app.Ui(() => All(_app.Window).OfType<OutputFolderHistoryDropDown>().Single());
             try
             {
-                _app.Window.BeginInvoke(new Action(dropDown.PerformClick));
-                PickFolder(folder);
+                PickFolder(_app.Window.BeginInvoke(new Action(dropDown.PerformClick)), folder);
                 Assert.Equal(folder, _app.Ui(() => _app.Window.OutputFolder));
 
                 _app.Page<MergePage>();
@@ -228,8 +227,20 @@ namespace TeltaDex.Tests
             Assert.Equal(App.Output, _app.Ui(() => _app.Window.OutputFolder));
         }
 
-        // Opens the tree of the Browse For Folder dialog down to folder and presses OK.
-        private void PickFolder(string folder)
+        [Fact]
+        public void AddFolderWithNoFolderChosenAddsNothing()
+        {
+            _app.Page<MergePage>();
+            var addFolder = _app.Window.BeginInvoke(new Action(() => _app.Press(ApplicationCommands.AddFolder)));
+            var dialog = _app.Dialog();
+            _app.Ui(() => ((IButtonControl)dialog.AcceptButton).PerformClick());
+            _app.Window.EndInvoke(addFolder);
+            Assert.Equal("", Rows());
+        }
+
+        // Opens the tree of the Browse For Folder dialog down to folder, presses OK and waits until
+        // the call that opened the dialog has returned.
+        private void PickFolder(IAsyncResult opened, string folder)
         {
             var dialog = _app.Dialog();
             _app.Ui(() =>
@@ -248,6 +259,7 @@ namespace TeltaDex.Tests
                 tree.SelectedNode = node;
                 ((IButtonControl)dialog.AcceptButton).PerformClick();
             });
+            _app.Window.EndInvoke(opened);
         }
 
         [Fact]
