@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Elegant.Ui;
@@ -45,6 +46,9 @@ namespace TeltaDex.Tests
             _ui.IsBackground = true;
             _ui.Start();
             ready.WaitOne();
+            // The shared open-file dialog starts in the tests' folder, not in the last folder Mono's
+            // settings keep, which may have gone.
+            Ui(() => ((OpenFileDialog)typeof(FilesSelectorWrapper).GetField("OpenFileDialog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).InitialDirectory = Input);
         }
 
         internal T Ui<T>(Func<T> func)
@@ -139,6 +143,16 @@ namespace TeltaDex.Tests
                 Thread.Sleep(100);
             }
             return dialog;
+        }
+
+        /// <summary>
+        /// Waits until the call that opened a dialog has returned, so the program has taken the
+        /// dialog's answer before the test goes on.
+        /// </summary>
+        internal void Returned(IAsyncResult opener)
+        {
+            Assert.True(opener.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)), "the dialog's caller did not return");
+            Window.EndInvoke(opener);
         }
 
         public void Dispose()

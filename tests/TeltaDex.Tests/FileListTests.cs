@@ -87,7 +87,7 @@ namespace TeltaDex.Tests
                 dialog.Controls.OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = fourth;
                 dialog.AcceptButton.PerformClick();
             });
-            _app.Window.EndInvoke(addFiles);
+            _app.Returned(addFiles);
             _app.Add(Path.Combine(folder, names[0]));
             Assert.Equal("1:" + names[0] + " 2:" + names[1] + " 3:" + names[2] + " 4:list4.pdf", Rows());
 
@@ -234,7 +234,7 @@ namespace TeltaDex.Tests
             var addFolder = _app.Window.BeginInvoke(new Action(() => _app.Press(ApplicationCommands.AddFolder)));
             var dialog = _app.Dialog();
             _app.Ui(() => ((IButtonControl)dialog.AcceptButton).PerformClick());
-            _app.Window.EndInvoke(addFolder);
+            _app.Returned(addFolder);
             Assert.Equal("", Rows());
         }
 
@@ -259,7 +259,7 @@ namespace TeltaDex.Tests
                 tree.SelectedNode = node;
                 ((IButtonControl)dialog.AcceptButton).PerformClick();
             });
-            _app.Window.EndInvoke(opened);
+            _app.Returned(opened);
         }
 
         [Fact]
