@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
 using WinControl = System.Windows.Forms.Control;
 
 namespace Elegant.Ui {
