@@ -290,9 +290,8 @@ namespace TeltaDex
 
 		public override int GetHashCode()
 		{
-			// The owning drop-down is part of the hash but not of equality, so equal items from
-			// different drop-downs can hash differently.
-			return Text.GetHashCode() | _sellanexDropDown.GetHashCode();
+			// Only the Text, as in equality, so equal items hash alike.
+			return Text.GetHashCode();
 		}
 
 		#endregion Methods
@@ -388,8 +387,16 @@ namespace TeltaDex
 
 			var cert = SystemCertificateStore.GetCertificate(text);
 			// The certificate is exported with its private key as PFX so that BouncyCastle can
-			// read both the chain and the key.
-			var data = cert.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, DefaultExportPassword);
+			// read both the chain and the key. A key that may not be exported leaves both null.
+			byte[] data;
+			try
+			{
+				data = cert.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx, DefaultExportPassword);
+			}
+			catch (System.Security.Cryptography.CryptographicException)
+			{
+				return;
+			}
 
 			_certificates = LoadPfxCertificate(data, DefaultExportPassword);
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using QiHe.CodeLib.Net;
 
 namespace TeltaDex
@@ -27,8 +28,8 @@ namespace TeltaDex
                 errorLog += temp+ "Message: " + ex.Message + Environment.NewLine
                     + temp+ "StackTrace: " + ex.StackTrace + Environment.NewLine
                     + temp+ "TargetSite: " + ex.TargetSite + Environment.NewLine
-                    + temp+ "Source: " + ex.Source
-                    + temp+ "Data: " + ex.Data;
+                    + temp+ "Source: " + ex.Source + Environment.NewLine
+                    + temp+ "Data: " + string.Join(", ", ex.Data.Keys.Cast<object>().Select(key => key + "=" + ex.Data[key])) + Environment.NewLine;
                 temp += "\t";
                 // This consumes the stored exception, so a second SendLog call sends no exception
                 // details.

@@ -82,17 +82,22 @@ namespace TeltaDex
 
         private void SendFeedbackClick(object sender, EventArgs e)
         {
+            // The boxes are read here, on the window's thread; the sending thread uses the copies.
+            var userName = UserName;
+            var email = Email;
+            var message = Message;
+            var attachedFilePath = AttachedFilePath;
             var t = new Thread(() =>
             {
                 var msg = new MailMessage("feedback@pdftools.example", "support@pdftools.example")
                 {
-                    Subject = string.Format(Resources.FeedbackWindow_SubjectTemplate, UserName, Email),
+                    Subject = string.Format(Resources.FeedbackWindow_SubjectTemplate, userName, email),
 
-                    Body = Message
+                    Body = message
                 };
 
-                if (!string.IsNullOrEmpty(AttachedFilePath) && File.Exists(AttachedFilePath))
-                    msg.Attachments.Add(new Attachment(AttachedFilePath));
+                if (!string.IsNullOrEmpty(attachedFilePath) && File.Exists(attachedFilePath))
+                    msg.Attachments.Add(new Attachment(attachedFilePath));
 
                 var success = EmailSender.Send(msg);
 

@@ -12,7 +12,7 @@ namespace TeltaDex
             // Kept for OnSelectionDone; the OK path below calls the callback directly.
             selectedCallback = callback;
 
-            var dlg = new FolderBrowserDialogEx
+            using var dlg = new FolderBrowserDialogEx
                           {
                               Title = Resources.BrowserFolderDialogTitle,
                               ShowNewFolderButton = true,

@@ -62,10 +62,10 @@ namespace TeltaDex
 		{
 			base.OnPaintBackground(pevent);
 
-			Rectangle clipRect = pevent.ClipRectangle;
+			Rectangle clipRect = ClientRectangle;
 
 			const int lineY = 10;
-			// Centres a 36-pixel line; for a 60-pixel-wide clip rectangle it starts at x = 12.
+			// Centres a 36-pixel line; for a 60-pixel-wide button it starts at x = 12.
 			int lineX = (clipRect.Width - 36) / 2;
 
 			const int ul = 36;
@@ -82,8 +82,8 @@ namespace TeltaDex
 
 			Graphics g = pevent.Graphics;
 
-			Pen pen = new Pen(_selectedColor, 12);
-			g.DrawLine(pen, a, b);
+			using (Pen pen = new Pen(_selectedColor, 12))
+				g.DrawLine(pen, a, b);
 		}
 
 		/// <summary>

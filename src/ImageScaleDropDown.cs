@@ -86,6 +86,9 @@ namespace TeltaDex
                                       // The Tag is set after the handler is attached but before
                                       // any click can happen, so the cast to int holds.
                                       SelectedScaleIndex = (int) ((ToggleButton) sender).Tag;
+                                      // A click on the chosen item has switched it off; this
+                                      // presses it again.
+                                      RefreshMenuItems();
                                       Global.CurrentPage.UpdatePage();
                                   };
                 menu.Tag = i;

@@ -17,14 +17,15 @@ namespace TeltaDex
             if (TiffToPdfConverter.IsTiffFile(imageFilePath))
                 return TiffToPdfConverter.ImageToPdfPage(doc, imageFilePath);
 
-            var image = XImage.FromGdiPlusImage(System.Drawing.Image.FromFile(imageFilePath));
+            using var picture = System.Drawing.Image.FromFile(imageFilePath);
+            using var image = XImage.FromGdiPlusImage(picture);
             var page = doc.AddPage();  // New page for image
             // Page size comes from the image's point size, so each page matches its image and the
             // image is drawn at the origin.
             page.Width = image.PointWidth;
             page.Height = image.PointHeight;
 
-            XGraphics gfx = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Prepend);  //Create drawing surface
+            using XGraphics gfx = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Prepend);  //Create drawing surface
             gfx.DrawImage(image, 0, 0);
             // Returns the number of pages added: always 1 here, the frame count for TIFF.
             return 1;

@@ -19,6 +19,7 @@ namespace TeltaDex
                 // Hovering over a gallery item overrides the selection so the preview shows the
                 // image under the pointer before it is picked.
                 var image = _watermarkImages.HoveredImage ?? _watermarkImages.SelectedImage;
+                Image resized = null;
                 // Scale index 0 leaves the image at its own size; any other index multiplies both
                 // sides by the same ratio, so 400x300 at 0.5 becomes 200x150.
                 if (_imageScaleDropDown.SelectedScaleIndex != 0)
@@ -26,11 +27,12 @@ namespace TeltaDex
                     var ratio = _imageScaleDropDown.SelectedScaleRatio;
                     var newWidth = (int) (image.Width*ratio);
                     var newHeight = (int) (image.Height*ratio);
-                    image = image.ResizeImage(newWidth, newHeight, false);
+                    image = resized = image.ResizeImage(newWidth, newHeight, false);
                 }
                 // Opacity is applied to the pixels here, so every read of this property builds a
-                // new image.
-                return XImage.FromGdiPlusImage(image.Transparentify(WatermarkLayout.Opacity));
+                // new image, which the returned XImage holds; the resized one is released.
+                using (resized)
+                    return XImage.FromGdiPlusImage(image.Transparentify(WatermarkLayout.Opacity));
             }
         }
         private bool ImageSelected { get { return _watermarkImages.SelectedItem != null; } }

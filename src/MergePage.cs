@@ -65,15 +65,19 @@ namespace TeltaDex
 			try
 			{
 				reader = GetReader();
-				// Pages are copied before bookmarks are read; AddPages closes the reader in its
-				// finally, and the bookmark and destination calls below still use it.
-				int numberOfPages = AddPages(reader);
+				// Destinations and bookmarks are read before the pages are copied, since AddPages
+				// closes the reader in its finally.
 				var destinations = PdfPageRearranger.GetNamedDestinations(reader);
+				var outlines = SimpleBookmark.GetBookmark(reader);
+				int numberOfPages = AddPages(reader);
+				// Counted as soon as the pages are in, so later offsets and the empty-result check
+				// hold even when this file's bookmarks fail below.
+				_totalNumOfPages += numberOfPages;
 				var bookmarks = PdfPageRearranger.ProcessBookmarks(
-					SimpleBookmark.GetBookmark(reader), 
+					outlines, 
 					destinations, 1, 
 					numberOfPages, 
-					_totalNumOfPages);
+					_totalNumOfPages - numberOfPages);
 				
 				if (bookmarks != null && bookmarks.Count > 0)
 				{
@@ -82,10 +86,6 @@ namespace TeltaDex
 						_bookmarks.Add(b);
 					}
 				}
-
-				// Updated only after a file's pages and bookmarks succeed, so a failing file does
-				// not shift later offsets.
-				_totalNumOfPages += numberOfPages;
 			}
 			finally
 			{
@@ -95,7 +95,8 @@ namespace TeltaDex
 
 		private PdfReader GetReader()
 		{
-			return new PdfReader(System.IO.File.OpenRead(this.WorkItem.Source));
+			using (var stream = System.IO.File.OpenRead(this.WorkItem.Source))
+				return new PdfReader(stream);
 		}
 
 		private int AddPages(PdfReader reader)
@@ -118,7 +119,8 @@ namespace TeltaDex
 			if (_totalNumOfPages == 0)
 			{
 				// if no pdf with valid page was merged, we create a file which says "can not merge"
-
+				// in place of whatever the copier has already written.
+				_outputStream.SetLength(0);
 				_document = new Document();
 				PdfWriter writer = PdfWriter.GetInstance(_document, _outputStream);
 				_document.Open();
@@ -155,8 +157,8 @@ namespace TeltaDex
 			String named = map.ContainsKey("Named") ? (String)(map["Named"]) : null;
 			if (page == null && named!=null)
 			{
-				// Throws KeyNotFoundException when the named destination is absent from the
-				// dictionary.
+				// A named destination absent from the dictionary gives null, and the node is kept
+				// as it is.
 				page = destinations[named];
 			}
 

@@ -1,5 +1,6 @@
 #region
 
+using System.Linq;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
@@ -24,11 +25,11 @@ namespace TeltaDex
         protected override void Manipulate()
         {
             // Passing true selects 128-bit strength. Certificate mode gives every recipient
-            // certificate the same permissions.
+            // certificate the same permissions, one entry for each certificate.
             if (IsPasswordSecurity)
                 Stamper.SetEncryption(true, PageOption.OpenPassword, PageOption.OwnerPassword, PageOption.Permission.Permissions);
 
-            else Stamper.SetEncryption(PageOption.Certificate.Certificates, new[] { PageOption.Permission.Permissions }, PdfWriter.STANDARD_ENCRYPTION_128);
+            else Stamper.SetEncryption(PageOption.Certificate.Certificates, Enumerable.Repeat(PageOption.Permission.Permissions, PageOption.Certificate.Certificates.Length).ToArray(), PdfWriter.STANDARD_ENCRYPTION_128);
         }
     }
 }

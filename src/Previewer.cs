@@ -51,11 +51,13 @@ namespace TeltaDex
         public int NumberOfPages { get; private set; }
 
         /// <summary>
-        /// pageNo is 1-based. An entry the worker thread has not reached yet is still null.
+        /// pageNo is 1-based. An entry the worker thread has not reached yet is measured here, under
+        /// the lock the worker takes for each page.
         /// </summary>
         public iTextSharp.text.Rectangle GetPageRectange(int pageNo)
         {
-            return _pageSizes[pageNo - 1];
+            lock (_pageSizes)
+                return _pageSizes[pageNo - 1] ?? (_pageSizes[pageNo - 1] = SharpHelper.GetActualPageSize(_reader, pageNo));
         }
 
         private void GetPageSizes()

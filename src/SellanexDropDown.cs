@@ -213,9 +213,8 @@ namespace TeltaDex
 
         public override int GetHashCode()
         {
-            // Hash combines the text and the owning control, so equal-text items from different
-            // owners may hash differently.
-            return Text.GetHashCode() | sellanexDropDown.GetHashCode();
+            // Only the text, as in equality, so equal items hash alike.
+            return Text.GetHashCode();
         }
     }
 }

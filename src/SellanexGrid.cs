@@ -144,8 +144,8 @@ namespace TeltaDex
         Rows[i].Height = 28;
       }
 
-      // Leaves 20 pixels for the vertical scrollbar when VScroll is false.
-      int gridAvailableWidth = VScroll ? Width : Width - 20;
+      // Leaves 20 pixels for the vertical scrollbar when VScroll is true.
+      int gridAvailableWidth = VScroll ? Width - 20 : Width;
       foreach(SellanexGridColumnInfo colInfo in Columns)
       {
         if(colInfo != Source && colInfo != Destination && IsColumnVisible(colInfo))

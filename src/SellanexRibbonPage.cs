@@ -87,7 +87,7 @@ namespace TeltaDex
         }
 
         protected abstract void Act();
-        private bool _backgroundLoadingFinished;
+        private volatile bool _backgroundLoadingFinished;
 
         protected virtual bool NeedBackgroundLoading
         {
@@ -115,10 +115,10 @@ namespace TeltaDex
 
         public virtual void Initialize()
         {
-            // Busy-waits on the UI thread until the worker finishes; the flag is a plain field,
-            // not volatile.
+            // Waits on the UI thread until the worker finishes; the flag is volatile, so each pass
+            // reads it anew.
             if (NeedBackgroundLoading)
-                while (!_backgroundLoadingFinished) ;
+                while (!_backgroundLoadingFinished) Thread.Sleep(1);
             else
                 NewUpObjects();
             // Components are built only after the objects they may use exist.

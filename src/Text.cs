@@ -12,7 +12,7 @@ namespace TeltaDex
         
         /// <summary>
         /// A missing font or empty text gives XSize.Empty. Otherwise the text is measured in points
-        /// on an A4 measuring context, and a new context is created on each call.
+        /// on an A4 measuring context, and a new context is created and disposed on each call.
         /// </summary>
         public XSize Size
         {
@@ -23,8 +23,8 @@ namespace TeltaDex
                     return XSize.Empty;
                 }
 
-                var graphics = XGraphics.CreateMeasureContext(PageSizeConverter.ToSize(PageSize.A4), XGraphicsUnit.Point, XPageDirection.Downwards);
-                return graphics.MeasureString(String, Font);
+                using (var graphics = XGraphics.CreateMeasureContext(PageSizeConverter.ToSize(PageSize.A4), XGraphicsUnit.Point, XPageDirection.Downwards))
+                    return graphics.MeasureString(String, Font);
             }
         }
     }

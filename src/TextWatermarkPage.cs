@@ -254,6 +254,7 @@ namespace TeltaDex
             // Font controls stay disabled until there is text to format.
             FontFamily.EnableControl(enableControls&&HasText);
             FontSize.EnableControl(enableControls&&HasText);
+            FontColor.EnableControl(enableControls&&HasText);
             LayoutGroupEnabled=enableControls&&HasText;
             base.UpdatePage();
         }

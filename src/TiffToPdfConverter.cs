@@ -17,17 +17,18 @@ namespace TeltaDex
             // The count is read from the path, while frames are taken from the loaded image, so
             // both must describe the same file.
             int pageCount = TiffImageSplitter.GetPageCount(imageFilePath);
-            var tiffFile = System.Drawing.Image.FromFile(imageFilePath);
+            using var tiffFile = System.Drawing.Image.FromFile(imageFilePath);
             for (int pageNumber = 0; pageNumber < pageCount; pageNumber++)
             {
                 // Extract tiff page
-                var image = XImage.FromGdiPlusImage(TiffImageSplitter.GetTiffImage(tiffFile, pageNumber + 1));
+                using var frame = TiffImageSplitter.GetTiffImage(tiffFile, pageNumber + 1);
+                using var image = XImage.FromGdiPlusImage(frame);
 
                 var page = doc.AddPage();  // New page for image
                 page.Width = image.PointWidth;
                 page.Height = image.PointHeight;
 
-                XGraphics gfx = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Prepend);  //Create drawing surface
+                using XGraphics gfx = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Prepend);  //Create drawing surface
                 gfx.DrawImage(image, 0, 0);
             }
             // Zero frames means no pages are added and 0 is returned.

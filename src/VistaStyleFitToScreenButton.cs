@@ -64,7 +64,7 @@ namespace TeltaDex
             Skin.GetPaintInformation(ButtonState.Pressed).BackgroundGlyphName = "VistaStyleFitToScreenButton.Pressed";
             Skin.GetPaintInformation(ButtonState.Disabled).BackgroundGlyphName = "VistaStyleFitToScreenButton.Disabled";
             Skin.GetPaintInformation(ButtonState.CheckedNormal).BackgroundGlyphName = "VistaStyleFitToScreenButton.Normal";
-            Skin.GetPaintInformation(ButtonState.CheckedDisabled).BackgroundGlyphName = "VistaStyleFitToScreenButton.Normal";
+            Skin.GetPaintInformation(ButtonState.CheckedDisabled).BackgroundGlyphName = "VistaStyleFitToScreenButton.Disabled";
             Skin.GetPaintInformation(ButtonState.CheckedHovered).BackgroundGlyphName = "VistaStyleFitToScreenButton.Hovered";
             Skin.GetPaintInformation(ButtonState.CheckedPressed).BackgroundGlyphName = "VistaStyleFitToScreenButton.Pressed";
             Skin.GetPaintInformation(ButtonState.IndeterminateHovered).BackgroundGlyphName = "VistaStyleFitToScreenButton.Hovered";

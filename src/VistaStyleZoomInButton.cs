@@ -62,7 +62,7 @@ namespace TeltaDex
             Skin.GetPaintInformation(ButtonState.Pressed).BackgroundGlyphName = "VistaStyleZoomInButton.Pressed";
             Skin.GetPaintInformation(ButtonState.Disabled).BackgroundGlyphName = "VistaStyleZoomInButton.Disabled";
             Skin.GetPaintInformation(ButtonState.CheckedNormal).BackgroundGlyphName = "VistaStyleZoomInButton.Normal";
-            Skin.GetPaintInformation(ButtonState.CheckedDisabled).BackgroundGlyphName = "VistaStyleZoomInButton.Normal";
+            Skin.GetPaintInformation(ButtonState.CheckedDisabled).BackgroundGlyphName = "VistaStyleZoomInButton.Disabled";
             Skin.GetPaintInformation(ButtonState.CheckedHovered).BackgroundGlyphName = "VistaStyleZoomInButton.Hovered";
             Skin.GetPaintInformation(ButtonState.CheckedPressed).BackgroundGlyphName = "VistaStyleZoomInButton.Pressed";
             Skin.GetPaintInformation(ButtonState.IndeterminateHovered).BackgroundGlyphName = "VistaStyleZoomInButton.Hovered";

@@ -151,13 +151,14 @@ namespace TeltaDex
 			if (!System.IO.File.Exists(path))
 				return;
 
-			// When full, removes the recent item nearest the end before the new one is inserted at
-			// the front.
+			// When full, removes the recent item nearest the end, and its copy in the recent images
+			// folder, before the new one is inserted at the front.
 			if (RecentImagesCount == MaxRecentImageFilesCount) {
 				for (int index = Items.Count - 1; index >= 0; index--) {
 					GalleryItem otherItem = (GalleryItem) Items[index];
 					if ((object)_recentCategory != null && otherItem.CategoryName == _recentCategory.Name) {
 						Items.RemoveAt(index);
+						System.IO.File.Delete((string) otherItem.Data);
 						break;
 					}
 				}

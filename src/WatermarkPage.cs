@@ -335,9 +335,10 @@ namespace TeltaDex {
 
             LayoutGallery.SelectedItemChanged += (object sender, GallerySelectedItemChangedEventArgs e) => { UpdatePage(); UpdatePreviewer(); };
             LayoutGallery.HoveredItemChanged += GalleryHoveredItemChanged;
-            // Keeps the toggle in step when the previewer is shown or hidden from elsewhere.
-            // Setting Pressed here can raise PreviewPressedChanged again.
-            Global.MainWindow.Previewer.VisibleChanged += (object sender, System.EventArgs e) => { _preview.Pressed = Global.MainWindow.Previewer.Visible; };
+            // Keeps the toggle in step when the previewer is shown or hidden from elsewhere; only
+            // the current page's toggle follows a show. Setting Pressed here can raise
+            // PreviewPressedChanged again.
+            Global.MainWindow.Previewer.VisibleChanged += (object sender, System.EventArgs e) => { _preview.Pressed = Global.MainWindow.Previewer.Visible && Global.CurrentPage == this; };
             _overlay.CheckedChanged += (object sender, System.EventArgs e) => { if (_overlay.Checked) Global.MainWindow.ShowWarning(Properties.Resources.OverlayTip); };
         }
         private void EnableLayoutParameters(bool enable) {

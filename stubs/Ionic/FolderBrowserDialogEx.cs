@@ -1,11 +1,13 @@
 // Stand-in for Ionic.Utils' FolderBrowserDialogEx, which no package registry serves: only what TeltaDex calls, built on Windows Forms' FolderBrowserDialog.
-// FolderBrowserDialog has no edit box, so ShowEditBox and ShowFullPathInEditBox are accepted but have no effect.
+// FolderBrowserDialog has no edit box, so ShowEditBox and ShowFullPathInEditBox are accepted but have no effect. Like the real dialog it is
+// a Component, so callers can dispose it.
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace Ionic.Utils
 {
-    public class FolderBrowserDialogEx
+    public class FolderBrowserDialogEx : Component
     {
         public string Title { get; set; } = string.Empty;
         public bool ShowNewFolderButton { get; set; } = true;

@@ -169,6 +169,22 @@ namespace TeltaDex.Tests
             }
         }
 
+        [Fact]
+        public void ATenthBrowsedImageDropsTheOldestRecentOneWithItsCopy()
+        {
+            var page = _app.Page<ImageWatermarkPage>();
+            var images = Find<WatermarkImagesGallery>(page, "_watermarkImages");
+            for (int i = 0; i < 10; i++)
+            {
+                var picture = Path.Combine(App.Input, "recent" + i + ".png");
+                using (var bitmap = new Bitmap(10 + i, 10)) bitmap.Save(picture);
+                _app.Ui(() => images.SetSelectedImage(picture));
+            }
+            var shown = _app.Ui(() => images.Items.Where(item => item.CategoryName == "RecentWatermarkImages").Select(item => Path.GetFileName((string)item.Data)).ToArray());
+            Assert.Equal(9, shown.Length);
+            Assert.Equal(shown.OrderBy(name => name), Directory.GetFiles(Helper.RecentWatermarkImagesDir).Select(Path.GetFileName).OrderBy(name => name));
+        }
+
         // Types the text, selects the rotated file's row and presses Preview on the text tab.
         private Previewer OpenPreview(string prefix, string text)
         {
@@ -196,9 +212,12 @@ namespace TeltaDex.Tests
         [Fact]
         public void PreviewShowsTheSelectedRowsPagesAndTheirMark()
         {
+            var imagePage = _app.Page<ImageWatermarkPage>();
             var previewer = OpenPreview("preview", "PROOF");
             var viewer = Find<PdfSharp.Forms.PagePreview>(previewer, "PageViewer");
             Assert.True(_app.Ui(() => previewer.Visible));
+            // The other watermark tab's toggle stays up.
+            Assert.False(_app.Ui(() => Find<ToggleButton>(imagePage, "WatermarkPreview").Pressed));
             Assert.Equal(new XSize(792, 612), _app.Ui(() => viewer.PageSize));
             Assert.Equal("/0002", _app.Ui(() => Find<System.Windows.Forms.Label>(previewer, "NumberOfPagesLabel").Text));
 
@@ -227,6 +246,25 @@ namespace TeltaDex.Tests
 
             Press(_app.Window.RibbonBar.CurrentTabPage, "WatermarkPreview");
             Assert.False(_app.Ui(() => previewer.Visible));
+        }
+
+        [Fact]
+        public void PreviewGoesAtOnceToALatePageOfALargeFile()
+        {
+            var page = _app.Page<TextWatermarkPage>();
+            _app.Add(App.Pdf("large.pdf", 3000));
+            var previewer = _app.Window.Previewer;
+            _app.Ui(() =>
+            {
+                Find<TextBox>(page, "WaterString").Text = "LATE";
+                _app.Window.DataGrid.Selection.SelectRow(1, true);
+                Find<ToggleButton>(page, "WatermarkPreview").PerformClick();
+                // The later pages' sizes are still being read in the background.
+                Find<System.Windows.Forms.TextBox>(previewer, "PageNoBox").Text = "2999";
+            });
+            Assert.Equal(new XSize(595, 842), _app.Ui(() => Find<PdfSharp.Forms.PagePreview>(previewer, "PageViewer").PageSize));
+            Assert.True(Enabled(previewer, "NextPage"));
+            Press(page, "WatermarkPreview");
         }
 
         [Theory]

@@ -52,6 +52,7 @@ namespace System.Drawing
 
             gfx.DrawImage(image, new Rectangle(0,0, retVal.Width, retVal.Height),0,0,image.Width,image.Height, GraphicsUnit.Pixel, attributes);
             gfx.Dispose();
+            attributes.Dispose();
             return retVal;
         }
     }
