@@ -15,7 +15,7 @@ namespace TeltaDex
 
 		private const string ImportCertificateInInternetExplorerOnlineHelpUrl = "https://certificates.example/ca/Help/?kbid=031015";
 
-		private PopupMenu _certificates;
+		private PopupMenu _certificatesMenu;
 
 		private CertificateDropDownItem _defaultCertificate;
 
@@ -117,22 +117,22 @@ namespace TeltaDex
 
 		private void InitializeComponents()
 		{
-			_certificates = new PopupMenu();
+			_certificatesMenu = new PopupMenu();
 
-			((ISupportInitialize)(_certificates)).BeginInit();
+			((ISupportInitialize)(_certificatesMenu)).BeginInit();
 
 			Id = "a184c9d1-dd8d-484b-88cb-df57f22c1a09";
 			Location = new Point(218, 50);
 			MaxItemsCount = 10;
-			Popup = _certificates;
+			Popup = _certificatesMenu;
 			Size = new Size(211, 24);
 			TabIndex = 5;
 			Text = Resources.CertificateDropDown_SelectCertificate;
 
-			_certificates.PlacementMode = Elegant.Ui.PopupPlacementMode.BottomLeft;
-			_certificates.Size = new Size(100, 100);
+			_certificatesMenu.PlacementMode = Elegant.Ui.PopupPlacementMode.BottomLeft;
+			_certificatesMenu.Size = new Size(100, 100);
 
-			((ISupportInitialize)(_certificates)).EndInit();
+			((ISupportInitialize)(_certificatesMenu)).EndInit();
 		}
 
 		private void LoadSystemCertificates()
@@ -555,8 +555,8 @@ namespace TeltaDex
 
 		protected void AddItem(string item, EventHandler clickHandler)
 		{
-			var csi = new SellanexSplitButtonItem(this, item, clickHandler);
-			AddItem(csi);
+			var menuItem = new SellanexSplitButtonItem(this, item, clickHandler);
+			AddItem(menuItem);
 		}
 
 		public void AddItems(IEnumerable<SellanexSplitButtonItem> items)
@@ -589,8 +589,8 @@ namespace TeltaDex
 
 			foreach (var item in items)
 			{
-				var tsi = new SellanexSplitButtonItem(this, item, clickHandler);
-				CreatePopupMenuItem(tsi);
+				var menuItem = new SellanexSplitButtonItem(this, item, clickHandler);
+				CreatePopupMenuItem(menuItem);
 			}
 		}
 

@@ -20,17 +20,17 @@ namespace TeltaDex
             msg += "Product: Batch PDF Encrypt " + Environment.NewLine;
             string errorLog = string.Empty;
 
-            string temp = string.Empty;
+            string indent = string.Empty;
 
             // Walks the InnerException chain and indents each deeper level one more tab.
             while (ex != null)
             {
-                errorLog += temp+ "Message: " + ex.Message + Environment.NewLine
-                    + temp+ "StackTrace: " + ex.StackTrace + Environment.NewLine
-                    + temp+ "TargetSite: " + ex.TargetSite + Environment.NewLine
-                    + temp+ "Source: " + ex.Source + Environment.NewLine
-                    + temp+ "Data: " + string.Join(", ", ex.Data.Keys.Cast<object>().Select(key => key + "=" + ex.Data[key])) + Environment.NewLine;
-                temp += "\t";
+                errorLog += indent+ "Message: " + ex.Message + Environment.NewLine
+                    + indent+ "StackTrace: " + ex.StackTrace + Environment.NewLine
+                    + indent+ "TargetSite: " + ex.TargetSite + Environment.NewLine
+                    + indent+ "Source: " + ex.Source + Environment.NewLine
+                    + indent+ "Data: " + string.Join(", ", ex.Data.Keys.Cast<object>().Select(key => key + "=" + ex.Data[key])) + Environment.NewLine;
+                indent += "\t";
                 // This consumes the stored exception, so a second SendLog call sends no exception
                 // details.
                 ex = ex.InnerException;

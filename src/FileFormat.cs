@@ -106,9 +106,9 @@ namespace TeltaDex {
         public Collection<string> Wildcards {
             get {
                 var results = new Collection<string>();
-                string[] paths = _filter.Split(';');
-                foreach (string ss in paths) {
-                    results.Add(ss);
+                string[] patterns = _filter.Split(';');
+                foreach (string pattern in patterns) {
+                    results.Add(pattern);
                 }
                 int removed = 0;
                 for (int i = 0, j = results.Count; i < j; ++i) {

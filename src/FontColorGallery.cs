@@ -68,13 +68,13 @@ namespace TeltaDex
 			// Centres a 36-pixel line; for a 60-pixel-wide button it starts at x = 12.
 			int lineX = (clipRect.Width - 36) / 2;
 
-			const int ul = 36;
+			const int lineLength = 36;
 
 			int x1 = lineX;
 			// Drawn 10 pixels above the bottom edge with a 12-pixel pen, so it sits under the
 			// icon.
 			int y1 = clipRect.Height - lineY;
-			int x2 = lineX + ul;
+			int x2 = lineX + lineLength;
 			int y2 = y1;
 
 			Point a = new Point(x1, y1);

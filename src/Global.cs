@@ -24,7 +24,7 @@ namespace TeltaDex {
         public static CertificateDropDown Certificate {
             get {
                 if (certificate == null) {
-                    InitilizeCertificateDropDown();
+                    InitializeCertificateDropDown();
                 }
                 return certificate;
             }
@@ -65,7 +65,7 @@ namespace TeltaDex {
         /// Does nothing once the drop-down exists, so repeated calls keep the same instance and its
         /// images are added only once.
         /// </summary>
-        public static void InitilizeCertificateDropDown() {
+        public static void InitializeCertificateDropDown() {
             if (certificate != null) {
                 return;
             }

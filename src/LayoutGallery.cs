@@ -30,8 +30,8 @@ namespace TeltaDex
             {
                 foreach (GalleryItem galleryItem in Items)
                 {
-                    var imagePositionModel = galleryItem.Data as SellanexLayout;
-                    if (imagePositionModel != null && imagePositionModel.Kind != value.Kind)
+                    var layout = galleryItem.Data as SellanexLayout;
+                    if (layout != null && layout.Kind != value.Kind)
                         continue;
                     SelectedItem = galleryItem;
                     EnsureItemVisible(galleryItem);

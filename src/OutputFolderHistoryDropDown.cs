@@ -156,8 +156,8 @@ namespace TeltaDex
 			var rootElement = xmlDoc.CreateElement("Sellanex");
 			xmlDoc.AppendChild(rootElement);
 
-			var sellanexElement = xmlDoc.CreateElement("OutputFolderHistory");
-			rootElement.AppendChild(sellanexElement);
+			var historyElement = xmlDoc.CreateElement("OutputFolderHistory");
+			rootElement.AppendChild(historyElement);
 
 			XmlElement outputFolderElement;
 			foreach (var item in saveItems)
@@ -170,7 +170,7 @@ namespace TeltaDex
 				if (item == _defaultOutputFolder)
 					outputFolderElement.SetAttribute(DefaultOutputFolderAttr, "true");
 
-				sellanexElement.AppendChild(outputFolderElement);
+				historyElement.AppendChild(outputFolderElement);
 			}
 
 			if (!Directory.Exists(RoamingDirectory))

@@ -1,4 +1,4 @@
-using system = iTextSharp.text.pdf;
+using iTextSharp.text.pdf;
 
 namespace TeltaDex
 {
@@ -16,7 +16,7 @@ namespace TeltaDex
 			if (IsPasswordSecurity) {
 				try {
 					// The owner password is passed as ISO-8859-1 bytes.
-					this.Reader = new system.PdfReader(fileName, iTextSharp.text.DocWriter.GetIsoBytes(Password));
+					this.Reader = new PdfReader(fileName, iTextSharp.text.DocWriter.GetIsoBytes(Password));
 				} catch {
 					throw new SellanexException(Properties.Resources.Error_InvalidOwnerPassword);
 				}
@@ -25,7 +25,7 @@ namespace TeltaDex
 					// Only the first certificate in the chain is used. The private key must cast
 					// to a BouncyCastle cipher parameter; otherwise the cast throws and is
 					// reported as an invalid certificate.
-					this.Reader = new system.PdfReader(fileName, PageOption.Certificate.Certificates[0], (Org.BouncyCastle.Crypto.ICipherParameters)PageOption.Certificate.PrivateKey);
+					this.Reader = new PdfReader(fileName, PageOption.Certificate.Certificates[0], (Org.BouncyCastle.Crypto.ICipherParameters)PageOption.Certificate.PrivateKey);
 				} catch {
 					throw new SellanexException(string.Format(Properties.Resources.Error_InvalidCertificate, PageOption.Certificate.Text));
 				}

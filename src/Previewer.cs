@@ -54,7 +54,7 @@ namespace TeltaDex
         /// pageNo is 1-based. An entry the worker thread has not reached yet is measured here, under
         /// the lock the worker takes for each page.
         /// </summary>
-        public iTextSharp.text.Rectangle GetPageRectange(int pageNo)
+        public iTextSharp.text.Rectangle GetPageRectangle(int pageNo)
         {
             lock (_pageSizes)
                 return _pageSizes[pageNo - 1] ?? (_pageSizes[pageNo - 1] = SharpHelper.GetActualPageSize(_reader, pageNo));
@@ -238,10 +238,10 @@ namespace TeltaDex
 
         private static void PageNoBoxKeyPress(object sender, KeyPressEventArgs e)
         {
-            char number = e.KeyChar;
+            char keyChar = e.KeyChar;
             // Lets through digits, backspace and any key pressed with Ctrl or Alt, so clipboard
             // shortcuts still work. Other keys are dropped.
-            if (!Char.IsDigit(number) && number != '\b' && (Control.ModifierKeys & (Keys.Control | Keys.Alt)) == 0)
+            if (!Char.IsDigit(keyChar) && keyChar != '\b' && (Control.ModifierKeys & (Keys.Control | Keys.Alt)) == 0)
             {
                 e.Handled = true;
             }
@@ -316,12 +316,12 @@ namespace TeltaDex
 
         private void RenderIthPage(int i)
         {
-            var pageSize = _pageInformer.GetPageRectange(i);
+            var pageSize = _pageInformer.GetPageRectangle(i);
             // When the new page is the same size as the current one, only the number is updated
             // and no repaint is requested.
             if (_currentPageNo != i)
             {
-                var currentPageSize = _pageInformer.GetPageRectange(_currentPageNo);
+                var currentPageSize = _pageInformer.GetPageRectangle(_currentPageNo);
                 if (currentPageSize.Width == pageSize.Width && currentPageSize.Height == pageSize.Height)
                 {
                     _currentPageNo = i;

@@ -158,18 +158,18 @@ namespace TeltaDex
     {
         public EventHandler Click;
 
-        private readonly SellanexSplitButton sellanexDropDown;
+        private readonly SellanexSplitButton sellanexSplitButton;
 
         public String Text { get; protected set; }
 
-        private SellanexSplitButtonItem(SellanexSplitButton sellanexDropDown)
+        private SellanexSplitButtonItem(SellanexSplitButton sellanexSplitButton)
         {
-            this.sellanexDropDown = sellanexDropDown;
+            this.sellanexSplitButton = sellanexSplitButton;
             Text = string.Empty;
             Click += ClickThrough;
         }
 
-        public SellanexSplitButtonItem(SellanexSplitButton sellanexDropDown, string text,EventHandler clickHandler) : this(sellanexDropDown)
+        public SellanexSplitButtonItem(SellanexSplitButton sellanexSplitButton, string text,EventHandler clickHandler) : this(sellanexSplitButton)
         {
             Text = text;
             if (clickHandler != null) Click += clickHandler;
@@ -190,7 +190,7 @@ namespace TeltaDex
             if (!(sender is ToggleButton)) return;
             var toggleBtn = (ToggleButton) sender;
             var item = (SellanexSplitButtonItem)toggleBtn.Tag;
-            sellanexDropDown.SelectedItem = item.Text;
+            sellanexSplitButton.SelectedItem = item.Text;
         }
 
         public bool Equals(SellanexSplitButtonItem rhs)

@@ -352,7 +352,7 @@ namespace TeltaDex
     /// Builds a page range editor from 1 to numOfPages with a step of 1. Its inner TextBox writes
     /// each keystroke straight to the cell, so typed values are kept without leaving the editor.
     /// </summary>
-    private NumericUpDown CreatePageNumbericEditor(int numOfPages)
+    private NumericUpDown CreatePageNumericEditor(int numOfPages)
     {
       NumericUpDown numericUpDownEditor = new NumericUpDown(
         typeof(decimal),
@@ -407,7 +407,7 @@ namespace TeltaDex
         Cell endCell = End[item.RowIndex];
         if(numOfPages > 0)
         {
-          var editor = CreatePageNumbericEditor(numOfPages);
+          var editor = CreatePageNumericEditor(numOfPages);
           // Only cells still at 0 are filled, so a range the user has already entered is kept.
           if((int)startCell.Value == 0)
           {
@@ -520,9 +520,9 @@ namespace TeltaDex
       return Global.CurrentPage.IsColumnVisible(colInfo);
     }
 
-    private void CreateDestinationCell(int row, string item)
+    private void CreateDestinationCell(int row, string fileName)
     {
-      Destination[row] =  CreateFileNameCell(item);
+      Destination[row] =  CreateFileNameCell(fileName);
     }
 
     #region selection data

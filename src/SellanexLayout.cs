@@ -80,7 +80,7 @@ namespace TeltaDex
             {
                 None,
                 Left,
-                Rigtht,
+                Right,
                 Center,
                 Top,
                 Bottom,
@@ -117,7 +117,7 @@ namespace TeltaDex
                 {
                     case LocationType.Left:
                         return pageSize.Width * HorizontalMarginRatio;
-                    case LocationType.Rigtht:
+                    case LocationType.Right:
                         return pageSize.Width - elementSize.Width - pageSize.Width * HorizontalMarginRatio;
                     case LocationType.Center:
                         return pageSize.Width / 2 - elementSize.Width / 2;
@@ -151,13 +151,13 @@ namespace TeltaDex
             /// </summary>
             protected static double CalculateRotation(SizeF pageSize, RotationType type)
             {
-                var tanValue = Math.Atan2(pageSize.Height, pageSize.Width);
+                var diagonalAngle = Math.Atan2(pageSize.Height, pageSize.Width);
                 switch (type)
                 {
                     case RotationType.TopLeftToBottomRight:
-                        return tanValue;
+                        return diagonalAngle;
                     case RotationType.BottomLeftToTopRight:
-                        return Math.PI * 2 - tanValue;
+                        return Math.PI * 2 - diagonalAngle;
                     default:
                         return 0;
                 }
@@ -172,7 +172,7 @@ namespace TeltaDex
                         return LocationType.Left;
                     case SellanexLayoutKind.UpperRight:
                     case SellanexLayoutKind.LowerRight:
-                        return LocationType.Rigtht;
+                        return LocationType.Right;
                     case SellanexLayoutKind.UpperMiddle:
                     case SellanexLayoutKind.LowerMiddle:
                     case SellanexLayoutKind.Center:
@@ -230,8 +230,8 @@ namespace TeltaDex
                 matrix.TranslatePrepend(gapX, gapY);
 
                 var angle = CalculateRotation(pageSize, GetRotationTypeByLayoutKind());
-                var transofrmAngle = (float)Helper.RadiansToDegrees(angle);
-                matrix.RotateAtPrepend(transofrmAngle, 
+                var transformAngle = (float)Helper.RadiansToDegrees(angle);
+                matrix.RotateAtPrepend(transformAngle, 
                     new XPoint(elementSize.Width / 2, elementSize.Height / 2));
                 return matrix;
             }
@@ -250,10 +250,10 @@ namespace TeltaDex
                 matrix.Translate(gapX, gapY);
 
                 var angle = CalculateRotation(pageSize, GetRotationTypeByLayoutKind());
-                var transofrmAngle = (float)Helper.RadiansToDegrees(angle);
+                var transformAngle = (float)Helper.RadiansToDegrees(angle);
                 // The angle is negated because the y axis is flipped in PDF space, so the mark
                 // keeps the same visual turn as in the preview.
-                matrix.RotateAt(-transofrmAngle, new PointF(elementSize.Width / 2, elementSize.Height / 2));
+                matrix.RotateAt(-transformAngle, new PointF(elementSize.Width / 2, elementSize.Height / 2));
                 return matrix;
             }
         }

@@ -15,7 +15,7 @@ namespace TeltaDex
         /// <summary>
         /// Only drops the references; releasing files is ClosePdf's job.
         /// </summary>
-        protected virtual void NullfyObjects()
+        protected virtual void NullifyObjects()
         {
             Reader = null;
         }
@@ -56,7 +56,7 @@ namespace TeltaDex
 
             // Clears references left from the previous item, so a failure here cannot close
             // another file's objects.
-            NullfyObjects();
+            NullifyObjects();
 
             try
             {
@@ -64,7 +64,7 @@ namespace TeltaDex
                 PreProcess();
                 Manipulate();
                 ClosePdf();
-                NullfyObjects();
+                NullifyObjects();
                 PostProcess();
             }
             finally
@@ -81,9 +81,9 @@ namespace TeltaDex
         protected FileStream DestFileStream;
         protected PdfStamper Stamper;
 
-        protected override void NullfyObjects()
+        protected override void NullifyObjects()
         {
-            base.NullfyObjects();
+            base.NullifyObjects();
             DestFileStream = null;
             Stamper = null;
         }

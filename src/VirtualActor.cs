@@ -147,11 +147,11 @@ namespace TeltaDex
                     curItemStatus = ItemStatus.Error;
                     exception = sellanexException;
                 }
-                catch (Exception sellanexException)
+                catch (Exception ex)
                 {
                     report.ErrorItemsCount++;
                     curItemStatus = ItemStatus.Error;
-                    exception = new SellanexException(sellanexException.Message);
+                    exception = new SellanexException(ex.Message);
                 }
 
                 // Both done and failed items leave the undone count, so it reaches zero only when

@@ -200,8 +200,8 @@ namespace TeltaDex
 				return null;
 			}
 
-			GalleryItem orderedCategoryItem = (GalleryItem)item;
-			return orderedCategoryItem.Image;
+			GalleryItem galleryItem = (GalleryItem)item;
+			return galleryItem.Image;
 		}
 
 		/// <summary>

@@ -33,12 +33,12 @@ namespace TeltaDex
 
             AddWatermark(gfx);
 
-            MemoryStream memStre = new MemoryStream(MemoryStreamCapacity);
+            MemoryStream memoryStream = new MemoryStream(MemoryStreamCapacity);
             // The watermark page is saved to memory so iTextSharp can read it back and import it
             // as a template.
-            document.Save(memStre);
+            document.Save(memoryStream);
 
-            PdfReader watermarkReader = new PdfReader(memStre.ToArray());
+            PdfReader watermarkReader = new PdfReader(memoryStream.ToArray());
             // One imported page is shared across all pages, so it is imported once, outside the
             // loop.
             PdfImportedPage page = Stamper.GetImportedPage(watermarkReader, 1);
@@ -64,7 +64,7 @@ namespace TeltaDex
             finally
             {
                 // Closes the reader and stream even when stamping a page throws.
-                SharpHelper.ClosePdf(watermarkReader, memStre);
+                SharpHelper.ClosePdf(watermarkReader, memoryStream);
             }
         }
     }
