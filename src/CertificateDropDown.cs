@@ -141,11 +141,8 @@ namespace TeltaDex
 
 			foreach (var cert in certs)
 			{
-				// Each entry is treated as an X509Certificate2, and its full Subject becomes the
-				// item's stored name.
-				var x509 = (System.Security.Cryptography.X509Certificates.X509Certificate2)cert;
-
-				var ddi = new CertificateDropDownItem(this, x509.Subject, CertificateItemClick);
+				// Each certificate's full Subject becomes the item's stored name.
+				var ddi = new CertificateDropDownItem(this, cert.Subject, CertificateItemClick);
 
 				// Items already shown with the same Text are skipped when the buttons are built,
 				// so reloading on every popup open adds no duplicates.

@@ -120,8 +120,7 @@ namespace TeltaDex
 				return new Font(Font.FontFamily, size);
 			}
 
-			Font sampleFont = new Font(fontFamily, size, fontStyle.Value);
-			return sampleFont;
+			return new Font(fontFamily, size, fontStyle.Value);
 		}
 
 		void TextEditorTextChanged(object sender, EventArgs e)

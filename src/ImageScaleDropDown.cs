@@ -52,7 +52,7 @@ namespace TeltaDex
             ((ISupportInitialize)(_scales)).BeginInit();
             Id = "5e5bccbf-50af-4a2f-97d7-9223856051f9";
             InformativenessFixedLevel = "Elegant.Ui.RibbonGroupButtonInformativenessLevel:LargeImageWithText";
-            LargeImages.Images.Add(new ControlImage("Normal", ((Bitmap)(Resources.Scale))));
+            LargeImages.Images.Add(new ControlImage("Normal", Resources.Scale));
             Location = new Point(218, 50);
             Name = "ImageScaleDropDown";
             Popup = _scales;

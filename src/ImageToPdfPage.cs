@@ -39,12 +39,11 @@ namespace TeltaDex
         /// </summary>
         protected override DestinationItem GetIthActionItem(SellanexGrid grid, int i)
         {
-            var item = new DestinationItem
+            return new DestinationItem
             {
                 Source = (string)grid.Source.GetValueAt(i),
                 Destination = System.IO.Path.Combine(Global.MainWindow.OutputFolder, (string)grid.Destination.GetValueAt(i)),
             };
-            return item;
         }
 
     }

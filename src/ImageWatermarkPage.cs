@@ -45,8 +45,7 @@ namespace TeltaDex
         {
             get
             {
-                var option = new WatermarkOption {Element = WatermarkImage, Layout = WatermarkLayout};
-                return option;
+                return new WatermarkOption {Element = WatermarkImage, Layout = WatermarkLayout};
             }
         }
         protected override string DestinationSuffix { get { return Resources.ImageWatermarkPage_DestinationSuffix; } }

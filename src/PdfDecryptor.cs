@@ -22,10 +22,8 @@ namespace TeltaDex
 				}
 			} else {
 				try {
-					// Only the first certificate in the chain is used. The private key must cast
-					// to a BouncyCastle cipher parameter; otherwise the cast throws and is
-					// reported as an invalid certificate.
-					this.Reader = new PdfReader(fileName, PageOption.Certificate.Certificates[0], (Org.BouncyCastle.Crypto.ICipherParameters)PageOption.Certificate.PrivateKey);
+					// Only the first certificate in the chain is used.
+					this.Reader = new PdfReader(fileName, PageOption.Certificate.Certificates[0], PageOption.Certificate.PrivateKey);
 				} catch {
 					throw new SellanexException(string.Format(Properties.Resources.Error_InvalidCertificate, PageOption.Certificate.Text));
 				}

@@ -23,7 +23,7 @@ namespace TeltaDex
             signatureAppearanceObject.Reason = PageOption.Reason;
             signatureAppearanceObject.Contact = PageOption.Contact;
             signatureAppearanceObject.Location = PageOption.Location;
-            signatureAppearanceObject.CertificationLevel = (int)PageOption.CertifyLevel.Id;
+            signatureAppearanceObject.CertificationLevel = PageOption.CertifyLevel.Id;
 
             // The box runs from (100,100) to (250,150), a 150 by 50 point area on page 1.
             if (PageOption.VisibleSignature)

@@ -141,7 +141,7 @@ namespace TeltaDex
       AutoSizeCells();
       for(int i = 1; i < RowsCount; i++)
       {
-        Rows[i].Height = 28;
+        Rows[i].Height = GridRowHeight;
       }
 
       // Leaves 20 pixels for the vertical scrollbar when VScroll is true.
@@ -424,7 +424,7 @@ namespace TeltaDex
         {
           // A count of 0 or less means the file could not be read. Both cells are set back to 0,
           // an error is shown and the row is selected.
-          startCell.Value = endCell.Value = (int)0;
+          startCell.Value = endCell.Value = 0;
           string tip = Resources.InvalidFileItemsTip;
           tip = tip.Replace("{file}", Path.GetFileName(source));
           Global.MainWindow.ShowError(tip);
@@ -443,8 +443,7 @@ namespace TeltaDex
       int numOfPages = SharpHelper.GetNumberOfPagesOfPdfFile(item.FileName);
       if(InvokeRequired)
       {
-        object[] args = new object[] { item, numOfPages };
-        Invoke(new FromToCellsUpdator(UpdateFromToCells), args);
+        Invoke(new FromToCellsUpdator(UpdateFromToCells), item, numOfPages);
       }
       else
       {
@@ -582,14 +581,12 @@ namespace TeltaDex
 
     private Header CreateHeader(object value)
     {
-      var header = new Header(value) {View = {Font = GridFont}};
-      return header;
+      return new Header(value) {View = {Font = GridFont}};
     }
 
     private RowHeader CreateRowHeader(object value) 
     {
-      var header = new RowHeader(value) { View = { Font = GridFont } };
-      return header;
+      return new RowHeader(value) { View = { Font = GridFont } };
     }
 
     Cell CreateFileNameCell(string text)
@@ -601,8 +598,7 @@ namespace TeltaDex
 
     Cell CreateRegularCell(object value)
     {
-      var cell = new Cell(value) {View = {Font = GridFont}};
-      return cell;
+      return new Cell(value) {View = {Font = GridFont}};
     }
 
     void CreateLoadingCircle()
@@ -923,7 +919,7 @@ namespace TeltaDex
         }
       }
       Rows.Insert(row);
-      Rows[row].Height = 28;
+      Rows[row].Height = GridRowHeight;
       foreach(SellanexGridColumnInfo colInfo in Columns)
       {
         colInfo.Create(item);

@@ -231,14 +231,13 @@ namespace TeltaDex
 
         protected override DestinationItem GetIthActionItem(SellanexGrid grid, int i)
         {
-            var item = new DestinationItem
+            return new DestinationItem
             {
                 Source = (string)grid.Source.GetValueAt(i),
                 Destination =
                     Path.Combine(Global.MainWindow.OutputFolder,
                                  (string)grid.Destination.GetValueAt(i))
             };
-            return item;
         }
 
         protected override bool NeedBackgroundLoading

@@ -91,8 +91,7 @@ namespace TeltaDex
                 // RandomAccessFileOrArray reads the file on demand instead of loading it whole;
                 // null is the owner password.
                 reader = new PdfReader(new RandomAccessFileOrArray(pdfFileName), null);
-                var noop = reader.NumberOfPages;
-                return noop;
+                return reader.NumberOfPages;
             }
             catch 
             {

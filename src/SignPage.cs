@@ -51,7 +51,7 @@ namespace TeltaDex
             {
                 // A new SignOption and PdfMetadata are built on every read, so the set-once
                 // metadata setters never hit an existing key.
-                SignOption so = new SignOption
+                return new SignOption
                 {
                     Certificate = Global.Certificate.DefaultCertificate,
                     VisibleSignature = _visibleSignature.Checked,
@@ -69,7 +69,6 @@ namespace TeltaDex
                         Producer = _producer.Text
                     }
                 };
-                return so;
             }
         }
 

@@ -38,14 +38,13 @@ namespace TeltaDex
 		/// </summary>
 		protected override SplitItem GetIthActionItem(SellanexGrid grid, int i)
 		{
-			SplitItem item = new SplitItem()
+			return new SplitItem()
 			{
 				Source = (string)grid.Source.GetValueAt(i),
 				Destination = Path.Combine(Global.MainWindow.OutputFolder, (String)grid.Destination.GetValueAt(i)),
 				Start = int.Parse(grid.Start.GetValueAt(i).ToString()),
 				End = int.Parse(grid.End.GetValueAt(i).ToString())
 			};
-			return item;
 		}
 	}
 }

@@ -31,10 +31,10 @@ namespace TeltaDex
                 // A hovered font wins over the selection so the preview follows the pointer.
                 if (FontFamily.HoveredItem != null)
                     return (System.Drawing.FontFamily) FontFamily.HoveredItem;
-                var family = (System.Drawing.FontFamily) (object) FontFamily.SelectedItem;
+                var family = (System.Drawing.FontFamily) FontFamily.SelectedItem;
                 //SupposedIndex为-1时直接取Items会越界，所以最后必须给出默认字体
                 if (family == null && FontFamily.SupposedIndex != -1)
-                    family = (System.Drawing.FontFamily) (object) FontFamily.Items[FontFamily.SupposedIndex];
+                    family = (System.Drawing.FontFamily) FontFamily.Items[FontFamily.SupposedIndex];
                 return family ?? new System.Drawing.FontFamily(DefaultFontFamily);
             }
         }
@@ -100,9 +100,8 @@ namespace TeltaDex
                 colorName = colorToUse.Name;
                 
                 // Opacity is taken as 0 to 1 and turned into an alpha byte, so 0.5 gives 128.
-                int alpha = (int)Math.Round((double)(WatermarkLayout.Opacity * 255f));
-                var result = XColor.FromArgb(alpha, colorToUse.R, colorToUse.G, colorToUse.B);
-                return result;
+                int alpha = (int)Math.Round(WatermarkLayout.Opacity * 255f);
+                return XColor.FromArgb(alpha, colorToUse.R, colorToUse.G, colorToUse.B);
             }
         }
         protected bool HasText

@@ -156,7 +156,7 @@ namespace TeltaDex
 			if (RecentImagesCount == MaxRecentImageFilesCount) {
 				for (int index = Items.Count - 1; index >= 0; index--) {
 					GalleryItem otherItem = (GalleryItem) Items[index];
-					if ((object)_recentCategory != null && otherItem.CategoryName == _recentCategory.Name) {
+					if (_recentCategory != null && otherItem.CategoryName == _recentCategory.Name) {
 						Items.RemoveAt(index);
 						System.IO.File.Delete((string) otherItem.Data);
 						break;

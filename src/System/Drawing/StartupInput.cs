@@ -21,13 +21,12 @@ namespace System.Drawing
         /// </summary>
         public static StartupInput GetDefaultStartupInput()
         {
-            StartupInput result = new StartupInput
+            return new StartupInput
             {
                 GdiplusVersion = 1,
                 SuppressBackgroundThread = false,
                 SuppressExternalCodecs = false
             };
-            return result;
         }
     }
 }
