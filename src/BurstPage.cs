@@ -3,7 +3,7 @@ using TeltaDex.Properties;
 namespace TeltaDex
 {
     /// <summary>
-    /// Page for the split action, using a PdfBurster as its actor.
+    /// Page for the burst action, using a PdfBurster as its actor.
     /// </summary>
     internal class BurstPage : SimplePage<object>
     {

@@ -316,7 +316,7 @@ namespace TeltaDex
 			get
 			{
 				// The display text is whatever follows the first "CN=" in the subject. With no
-				// "CN=", IndexOf returns -1 and the text is cut after its third character; for
+				// "CN=", IndexOf returns -1 and the first two characters are dropped; for
 				// example "O=X" would show "X".
 				int commonNameStartIndex = text.IndexOf("CN=");
 				return text.Substring(commonNameStartIndex + "CN=".Length);

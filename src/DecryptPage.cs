@@ -15,8 +15,8 @@ namespace TeltaDex {
                     // certificate.
                     option.Certificate = Global.Certificate.DefaultCertificate;
                 } else {
-                    // Password mode leaves Certificate unset, so the decryptor takes the password
-                    // branch.
+                    // Password mode sets only the owner password; the decryptor picks its branch
+                    // from SecurityLevel.
                     option.OwnerPassword = OwnerPassword.Text;
                 }
                 return option;

@@ -14,8 +14,7 @@ namespace TeltaDex
 
         public string Author
         {
-            // Throws KeyNotFoundException if the property was never set; the same holds for every
-            // getter here.
+            // Returns null if the property was never set; the same holds for every getter here.
             get { return _info["Author"]; }
             // Uses Add, so each property can be set only once per instance; a second set throws
             // ArgumentException. The same holds for every setter here.

@@ -2,13 +2,13 @@ using LANTEVIO.Controls;
 
 namespace TeltaDex
 {
+  /// <summary>
+  /// Holds the security level together with the owner password and certificate.
+  /// </summary>
   class SecurityOption
   {
     public SecurityLevelId SecurityLevel;
     public string OwnerPassword;
-    /// <summary>
-    /// Holds the security level together with the owner password and certificate.
-    /// </summary>
     public CertificateDropDownItem Certificate;
   }
 

@@ -181,8 +181,8 @@ namespace TeltaDex
       for(int viewRow=0; viewRow < totalRows; viewRow++)
       {
         int dataRow = viewRow - compensation;
-        // The loop still runs for the row count taken at the start. After a removal, the last
-        // values of dataRow point past the rows that remain.
+        // The loop still runs for the row count taken at the start. Each removal takes one row
+        // away and adds one to the compensation, so dataRow stays within the rows that remain.
         if(!colInfo.Update(dataRow))
         {
           compensation++;

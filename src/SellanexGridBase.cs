@@ -64,8 +64,8 @@ namespace TeltaDex
 
         protected SellanexGridBase()
         {
-            // This is a virtual call from the base constructor, so overrides run before derived
-            // constructors and their field initializers must not be relied on yet.
+            // This is a virtual call from the base constructor, so overrides run before the derived
+            // constructors' bodies, and what those bodies set must not be relied on yet.
             InitializeColumns();
         }
 

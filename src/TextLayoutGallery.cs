@@ -6,8 +6,8 @@ namespace TeltaDex
     internal class TextLayoutGallery : LayoutGallery
     {
         /// <summary>
-        /// Static, so each instance adds the same GalleryItem objects, which are rebuilt on every
-        /// construction.
+        /// Static, but rebuilt by InitializeLayouts on every construction, so each instance adds
+        /// GalleryItem objects of its own.
         /// </summary>
         private static GalleryItem[] _textLayouts;
 

@@ -51,7 +51,7 @@ namespace TeltaDex
 
         /// <summary>
         /// The glyph names are reapplied after the base call on every skin change. Checked and
-        /// indeterminate states reuse the Normal, Hovered and Pressed glyphs.
+        /// indeterminate states reuse the Normal, Hovered, Pressed and Disabled glyphs.
         /// </summary>
         protected override void OnSkinChanged(System.EventArgs e)
         {
