@@ -92,7 +92,7 @@ namespace TeltaDex
 
     private void CreateStatusColumn(string item)
     {
-      Status[RowsCount - 1] = CreateRegularCell(ItemStatus.Idle.ToString()); ;
+      Status[RowsCount - 1] = CreateRegularCell(ItemStatus.Idle.ToString());
     }
 
     #region 公共方法
@@ -953,7 +953,7 @@ namespace TeltaDex
       _loadingCircle.Active = true;
       Cell progressbarCell = Status[curItemIndex];
       // need to clear the value, otherwise a checkcell editor would be shown.
-      progressbarCell.Value = string.Empty; // need to clear the value, otherwise a checkcell editor would be shown. 
+      progressbarCell.Value = string.Empty;
       Position position = new Position(curItemIndex, Status.Index);
       LinkedControlValue value = new LinkedControlValue(_loadingCircle, position);
       LinkedControls.Add(value);
